@@ -343,9 +343,8 @@ public sealed class SpawnManager : MonoBehaviour {
 	}
 	private void checkRelease() {
 		if (spawnedObjs.Count > 0) {
-			// An entry removed here shifts the next one into index i, which is then skipped. It is
-			// checked again on the next frame.
-			for (int i = 0; i < spawnedObjs.Count; i++) {
+			// Walked backward, so removing an entry skips none.
+			for (int i = spawnedObjs.Count - 1; i >= 0; i--) {
 				PoolObj pobj = spawnedObjs[i];
 				// Released once it is more than 25 units behind the player.
 				bool checkRelease1 = GameplayData.Player.transform.position.z - pobj.Obj.transform.position.z > 25;

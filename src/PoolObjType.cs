@@ -1,0 +1,5 @@
+public enum PoolObjType {
+	Opponent,
+	Turbo,
+	Checkpoint
+}
