@@ -208,4 +208,85 @@ public sealed class SpawnManagerTests : IDisposable {
 		Assert.Equal(new[] { "release Opponent", "release Opponent" }, releases());
 		Assert.False(spawned[0].Obj.activeSelf || spawned[1].Obj.activeSelf);
 	}
+
+	[Fact]
+	public void OnlyTheDueEntryOfTheHighestPriorityAndOfEqualOnesTheFirstSpawnsInAStep() {
+		start(entry(PoolObjType.Checkpoint, 0, 0, 10), entry(PoolObjType.Opponent, 1, 0, 10), entry(PoolObjType.Turbo, 1, 0, 10));
+		frameAt(1);
+		Assert.Equal(new[] { "Opponent " + lanes[0].Pos }, log);
+	}
+
+	[Fact]
+	public void ASpawnNeedsAGapOfOver30OrOver25WhileTurboRunsAndTrafficNarrowsIt() {
+		start(entry(PoolObjType.Opponent, 0, 0, 0));
+		frameAt(1);
+		frameAt(31);
+		GameplayData.IsTurboEnabled = true;
+		frameAt(31);
+		Assert.Equal(1, list[0].NextSpawnPos);
+		GameplayData.IsTurboEnding = true;
+		frameAt(57);
+		frameAt(61.5f);
+		Assert.Equal(61.5f, list[0].NextSpawnPos);
+		GameplayData.SpeedIniTraffic = 50;
+		frameAt(92);
+		Assert.Equal(new[] { 101, 131, 161.5f }, spawned.ConvertAll(pobj => pobj.Obj.transform.position.z));
+	}
+
+	[Fact]
+	public void WithTheTypesPoolEmptyTheSpawnFailsUntilAnObjectIsReleased() {
+		poolSize = 1;
+		start(entry(PoolObjType.Opponent, 0, 0, 10));
+		frameAt(1);
+		frameAt(40);
+		Assert.Null(EventManager.OnAskForFreeObj(PoolObjType.Opponent).Obj);
+		Assert.Equal(11, list[0].NextSpawnPos);
+		frameAt(130);
+		frameAt(130);
+		Assert.Equal(new[] { "Opponent " + lanes[0].Pos, "release Opponent", "Opponent " + lanes[1].Pos }, log);
+	}
+
+	[Fact]
+	public void WithoutACheckpointEntryTheSpanEndsAt0AndDistancesStopAtTheirFloor() {
+		start(entry(PoolObjType.Opponent, 0, 0, 40));
+		GameplayData.CheckpointEnd = 5;
+		for (int i = 0; i < 3; i++) {
+			EventManager.OnCheckpointCrossing();
+		}
+		Assert.Equal(0, GameplayData.CheckpointEnd);
+		frameAt(1);
+		Assert.Equal(21, list[0].NextSpawnPos);
+	}
+
+	[Fact]
+	public void TheTutorialKeepsSpawningPausedPushesTheCheckpointOnAndFollowsTheDirection() {
+		GameplayData.TutorialActive = true;
+		start();
+		EventManager.OnStartTutorialStep(Tutorial.TutorialStep.Right);
+		EventManager.OnStartRace();
+		frameAt(50);
+		Assert.Equal(2, spawned.Count);
+		EventManager.OnStartTutorialStep(Tutorial.TutorialStep.Turbo);
+		Assert.Equal(90, list[0].NextSpawnPos);
+		Assert.Equal(650, list[2].NextSpawnPos);
+		CoreConfig.Instance.gameDirection = GameDirection.Backward;
+		EventManager.OnStartTutorialStep(Tutorial.TutorialStep.SlipStream1);
+		CoreConfig.Instance.gameDirection = GameDirection.Static;
+		EventManager.OnStartTutorialStep(Tutorial.TutorialStep.SlipStream2);
+		Assert.Equal(new[] { place(Lane.Middle.Pos, 175), place(Lane.MiddleLeft.Pos, 150), place(Lane.MiddleRight.Pos, 150) }, places().GetRange(10, 3));
+	}
+
+	[Fact]
+	public void NoEventReachesADisabledSpawnManagerNorAnExplosionOfAReleasedOpponent() {
+		start(entry(PoolObjType.Opponent, 0, 0, 1000));
+		frameAt(1);
+		EventManager.OnOpponentExplosion(spawned[0].Obj.transform);
+		for (int i = 0; i < 51; i++) {
+			frameAt(130);
+		}
+		Assert.Equal(new[] { "release Opponent" }, releases());
+		scene[3].SetActive(false);
+		EventManager.OnStartTutorialStep(Tutorial.TutorialStep.Start);
+		Assert.Single(spawned);
+	}
 }
