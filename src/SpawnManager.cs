@@ -238,7 +238,7 @@ public sealed class SpawnManager : MonoBehaviour {
 				SpawnObj spawnObj = spawnList[i];
 				bool isTimeToSpawn = GameplayData.Player.transform.position.z > spawnObj.NextSpawnPos;
 				bool turboOpponentEnabled = GameplayData.IsTurboEnabled && !GameplayData.IsTurboEnding && spawnObj.type == PoolObjType.Opponent;
-				bool turboItemEnabled = GameplayData.IsTurboEnabled && spawnObj.type == PoolObjType.Turbo ? true : false;
+				bool turboItemEnabled = GameplayData.IsTurboEnabled && spawnObj.type == PoolObjType.Turbo;
 				if (isTimeToSpawn || turboOpponentEnabled) {
 					// During turbo, pickups are skipped by moving their schedule on instead of
 					// spawning them.
@@ -279,8 +279,7 @@ public sealed class SpawnManager : MonoBehaviour {
 	/// field, and every caller passes the field.
 	/// </summary>
 	private bool spawn(SpawnObj spawnObj, float spawnPos, ref float lastSpawnPos, Lane forceSpawnLane = null) {
-		PoolObj pobj = null;
-		pobj = onAskForFreeObj(spawnObj.type);
+		PoolObj pobj = onAskForFreeObj(spawnObj.type);
 		if (pobj != null) {
 			Lane spawnLane = onSpawnFreeObj(pobj);
 			// A forced lane replaces the one from OnSpawnFreeObj, but that event is still raised.
@@ -348,9 +347,9 @@ public sealed class SpawnManager : MonoBehaviour {
 				PoolObj pobj = spawnedObjs[i];
 				// Released once it is more than 25 units behind the player.
 				bool checkRelease1 = GameplayData.Player.transform.position.z - pobj.Obj.transform.position.z > 25;
-				bool checkRelease2 = forceReleaseObjs.Contains(pobj.Obj) ? true : false;
+				bool checkRelease2 = forceReleaseObjs.Contains(pobj.Obj);
 				// Every pickup on the track is cleared while turbo is active.
-				bool checkRelease3 = (GameplayData.IsTurboEnabled && pobj.Type == PoolObjType.Turbo) ? true : false;
+				bool checkRelease3 = GameplayData.IsTurboEnabled && pobj.Type == PoolObjType.Turbo;
 				if (
 					checkRelease1 ||
 					checkRelease2 ||
