@@ -346,14 +346,14 @@ public sealed class SpawnManager : MonoBehaviour {
 			for (int i = spawnedObjs.Count - 1; i >= 0; i--) {
 				PoolObj pobj = spawnedObjs[i];
 				// Released once it is more than 25 units behind the player.
-				bool checkRelease1 = GameplayData.Player.transform.position.z - pobj.Obj.transform.position.z > 25;
-				bool checkRelease2 = forceReleaseObjs.Contains(pobj.Obj);
+				bool isFarBehind = GameplayData.Player.transform.position.z - pobj.Obj.transform.position.z > 25;
+				bool isForced = forceReleaseObjs.Contains(pobj.Obj);
 				// Every pickup on the track is cleared while turbo is active.
-				bool checkRelease3 = GameplayData.IsTurboEnabled && pobj.Type == PoolObjType.Turbo;
+				bool isClearedByTurbo = GameplayData.IsTurboEnabled && pobj.Type == PoolObjType.Turbo;
 				if (
-					checkRelease1 ||
-					checkRelease2 ||
-					checkRelease3
+					isFarBehind ||
+					isForced ||
+					isClearedByTurbo
 					) {
 					release(pobj);
 					removeReleasedObj(pobj);
